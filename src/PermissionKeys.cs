@@ -93,9 +93,9 @@ public static class PermissionKeys
             return false;
         }
 
-        // Numeric text would parse as a value rather than as a member name.
-        return !char.IsDigit(name[0]) && name[0] != '-'
-            && System.Enum.TryParse(name, ignoreCase: false, out page)
-            && System.Enum.IsDefined(page);
+        // TryParse alone also takes numbers, padded text, signs and comma lists, so the name must
+        // first be a defined member's exact name.
+        return System.Enum.IsDefined(typeof(TPage), name)
+            && System.Enum.TryParse(name, ignoreCase: false, out page);
     }
 }
